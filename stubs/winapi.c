@@ -43,9 +43,9 @@ typedef struct { char path[512]; unsigned long value[FIELDS]; } device;
 /* what SetupDiGetClassDevs returns */
 typedef struct { device *devices; int count; } device_set;
 
-/* what CreateFile returns; it is also the device's preparsed data, valid until CloseHandle */
+/* what CreateFile and HidD_GetPreparsedData return, each kept in its list until it is released */
 typedef struct open_device { device dev; struct open_device *next; } open_device;
-static open_device *open_devices;
+static open_device *open_devices, *preparsed_data;
 
 static int read_devices(device **devices)
 {
@@ -78,12 +78,25 @@ static int read_devices(device **devices)
     return count;
 }
 
-static open_device *find_open(void *handle)
+static open_device *find_open(open_device *list, void *handle)
 {
     open_device *o;
-    for (o = open_devices; o && o != handle; o = o->next)
+    for (o = list; o && o != handle; o = o->next)
         ;
     return o;
+}
+
+static int release(open_device **list, void *handle)
+{
+    open_device **link;
+    for (link = list; *link; link = &(*link)->next) {
+        if (*link == handle) {
+            *link = (*link)->next;
+            free(handle);
+            return 1;
+        }
+    }
+    return 0;
 }
 
 /* setupapi.dll */
@@ -165,22 +178,14 @@ void *CreateFile(const char *fileName, int32_t desiredAccess, int32_t shareMode,
 
 int CloseHandle(void *handle)
 {
-    open_device **link;
-    for (link = &open_devices; *link; link = &(*link)->next) {
-        if (*link == handle) {
-            *link = (*link)->next;
-            free(handle);
-            return 1;
-        }
-    }
-    return 0;
+    return release(&open_devices, handle);
 }
 
 /* hid.dll */
 
 int HidD_GetAttributes(void *handle, HIDD_ATTRIBUTES *attributes)
 {
-    open_device *o = find_open(handle);
+    open_device *o = find_open(open_devices, handle);
     if (!o)
         return 0;
     attributes->Size = sizeof(HIDD_ATTRIBUTES);
@@ -192,16 +197,25 @@ int HidD_GetAttributes(void *handle, HIDD_ATTRIBUTES *attributes)
 
 int HidD_GetPreparsedData(void *handle, void **preparsedData)
 {
-    open_device *o = find_open(handle);
+    open_device *o = find_open(open_devices, handle), *p;
     if (!o)
         return 0;
-    *preparsedData = o;
+    p = malloc(sizeof(open_device));
+    p->dev = o->dev;
+    p->next = preparsed_data;
+    preparsed_data = p;
+    *preparsedData = p;
     return 1;
+}
+
+int HidD_FreePreparsedData(void *preparsedData)
+{
+    return release(&preparsed_data, preparsedData);
 }
 
 int32_t HidP_GetCaps(void *preparsedData, HIDP_CAPS *caps)
 {
-    open_device *o = find_open(preparsedData);
+    open_device *o = find_open(preparsed_data, preparsedData);
     if (!o)
         return HIDP_STATUS_INVALID_PREPARSED_DATA;
     memset(caps, 0, sizeof(HIDP_CAPS));

@@ -370,9 +370,10 @@ namespace UsbHubTest
         }
 
         /// <summary>
-        /// Default sequential layout, so the marshaller applies natural alignment to
-        /// wHubCharacteristics.
+        /// Byte-packed like the native struct, so wHubCharacteristics follows bNumberOfPorts
+        /// directly at offset 3.
         /// </summary>
+        [StructLayout(LayoutKind.Sequential, Pack = 1)]
         public struct USB_HUB_DESCRIPTOR
         {
             public byte bDescriptorLength;
@@ -511,6 +512,9 @@ namespace UsbHubTest
         public static extern bool HidD_GetPreparsedData(
             IntPtr HidDeviceObject, 
             out IntPtr PreparsedData);
+
+        [DllImport("hid.dll", CharSet = CharSet.Auto, SetLastError = true)]
+        public static extern bool HidD_FreePreparsedData(IntPtr PreparsedData);
 
         /// <summary>
         /// Returns an NTSTATUS-style code, not a bool. Success is HIDP_STATUS_SUCCESS.

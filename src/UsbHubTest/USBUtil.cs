@@ -46,6 +46,7 @@ namespace UsbHubTest
 
                 //read capabilities of the device
                 int iRtn = USBCtl.HidP_GetCaps(lpData, out hidCap);
+                USBCtl.HidD_FreePreparsedData(lpData);
 
                 if (USBCtl.HIDP_STATUS_SUCCESS == iRtn)
                 {
