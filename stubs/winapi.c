@@ -86,6 +86,15 @@ static open_device *find_open(open_device *list, void *handle)
     return o;
 }
 
+static open_device *add(open_device **list, const device *dev)
+{
+    open_device *o = malloc(sizeof(open_device));
+    o->dev = *dev;
+    o->next = *list;
+    *list = o;
+    return o;
+}
+
 static int release(open_device **list, void *handle)
 {
     open_device **link;
@@ -165,12 +174,8 @@ void *CreateFile(const char *fileName, int32_t desiredAccess, int32_t shareMode,
     open_device *o = NULL;
 
     for (i = 0; i < count && !o; i++) {
-        if (strcasecmp(devices[i].path, fileName) == 0) {
-            o = malloc(sizeof(open_device));
-            o->dev = devices[i];
-            o->next = open_devices;
-            open_devices = o;
-        }
+        if (strcasecmp(devices[i].path, fileName) == 0)
+            o = add(&open_devices, &devices[i]);
     }
     free(devices);
     return o ? (void *)o : INVALID_HANDLE_VALUE;
@@ -197,14 +202,10 @@ int HidD_GetAttributes(void *handle, HIDD_ATTRIBUTES *attributes)
 
 int HidD_GetPreparsedData(void *handle, void **preparsedData)
 {
-    open_device *o = find_open(open_devices, handle), *p;
+    open_device *o = find_open(open_devices, handle);
     if (!o)
         return 0;
-    p = malloc(sizeof(open_device));
-    p->dev = o->dev;
-    p->next = preparsed_data;
-    preparsed_data = p;
-    *preparsedData = p;
+    *preparsedData = add(&preparsed_data, &o->dev);
     return 1;
 }
 
