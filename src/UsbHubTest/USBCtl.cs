@@ -12,6 +12,11 @@ namespace UsbHubTest
         #region Constants
 
         /// <summary>
+        /// Device type of the USB IOCTL codes; the IOCTL_ helpers pass it to CTL_CODE.
+        /// </summary>
+        public const UInt32 FILE_DEVICE_USB = 0x00000022;
+
+        /// <summary>
         /// Host-controller function numbers. They share values with the hub group below (258 and
         /// 275 appear in both), so a function number alone does not identify a request.
         /// </summary>
@@ -547,46 +552,46 @@ namespace UsbHubTest
         #endregion
 
         /// <summary>
-        /// Every IOCTL helper passes 0x22 (the value held in SPDRP_INSTALL_STATE) as the first
-        /// CTL_CODE argument and 0 for the last two. Only the function number differs.
+        /// Every IOCTL helper passes FILE_DEVICE_USB as the first CTL_CODE argument and 0 for the
+        /// last two. Only the function number differs.
         /// </summary>
         public static uint IOCTL_GET_HCD_DRIVERKEY_NAME()
         {
-            return DeviceManagement.CTL_CODE(SPDRP_INSTALL_STATE, HCD_GET_DRIVERKEY_NAME, 0, 0);
+            return DeviceManagement.CTL_CODE(FILE_DEVICE_USB, HCD_GET_DRIVERKEY_NAME, 0, 0);
         }
         
         /// <summary>
-        /// USB_GET_NODE_INFORMATION and HCD_GET_ROOT_HUB_NAME are both 258. This returns the same
+        /// HCD_GET_ROOT_HUB_NAME and USB_GET_NODE_INFORMATION are both 258. This returns the same
         /// code as IOCTL_USB_GET_NODE_INFORMATION.
         /// </summary>
         public static uint IOCTL_USB_GET_ROOT_HUB_NAME()
         {
-            return DeviceManagement.CTL_CODE(SPDRP_INSTALL_STATE, USB_GET_NODE_INFORMATION, 0, 0);
+            return DeviceManagement.CTL_CODE(FILE_DEVICE_USB, HCD_GET_ROOT_HUB_NAME, 0, 0);
         }
 
         public static uint IOCTL_USB_GET_NODE_INFORMATION()
         {
-            return DeviceManagement.CTL_CODE(SPDRP_INSTALL_STATE, USB_GET_NODE_INFORMATION, 0, 0);
+            return DeviceManagement.CTL_CODE(FILE_DEVICE_USB, USB_GET_NODE_INFORMATION, 0, 0);
         }
 
         public static uint IOCTL_USB_GET_HUB_INFORMATION_EX()
         {
-            return DeviceManagement.CTL_CODE(SPDRP_INSTALL_STATE, USB_GET_HUB_INFORMATION_EX, 0, 0);
+            return DeviceManagement.CTL_CODE(FILE_DEVICE_USB, USB_GET_HUB_INFORMATION_EX, 0, 0);
         }
 
         public static uint IOCTL_USB_GET_NODE_CONNECTION_INFORMATION()
         {
-            return DeviceManagement.CTL_CODE(SPDRP_INSTALL_STATE, USB_GET_NODE_CONNECTION_INFORMATION, 0, 0);
+            return DeviceManagement.CTL_CODE(FILE_DEVICE_USB, USB_GET_NODE_CONNECTION_INFORMATION, 0, 0);
         }
 
         public static uint IOCTL_USB_GET_NODE_CONNECTION_NAME()
         {
-            return DeviceManagement.CTL_CODE(SPDRP_INSTALL_STATE, USB_GET_NODE_CONNECTION_NAME, 0, 0);
+            return DeviceManagement.CTL_CODE(FILE_DEVICE_USB, USB_GET_NODE_CONNECTION_NAME, 0, 0);
         }
 
         public static uint IOCTL_USB_GET_NODE_CONNECTION_DRIVERKEY_NAME()
         {
-            return DeviceManagement.CTL_CODE(SPDRP_INSTALL_STATE, USB_GET_NODE_CONNECTION_DRIVERKEY_NAME, 0, 0);
+            return DeviceManagement.CTL_CODE(FILE_DEVICE_USB, USB_GET_NODE_CONNECTION_DRIVERKEY_NAME, 0, 0);
         }
    }
 

@@ -17,7 +17,7 @@ namespace UsbHubTest.Tests
             Assert.Equal(0x220424u, USBCtl.IOCTL_GET_HCD_DRIVERKEY_NAME());
             Assert.Equal(0x220454u, USBCtl.IOCTL_USB_GET_HUB_INFORMATION_EX());
             // METHOD_OUT_DIRECT (2) with FILE_READ_ACCESS (1)
-            Assert.Equal(0x22440Au, DeviceManagement.CTL_CODE(0x22, 258, 2, 1));
+            Assert.Equal(0x22440Au, DeviceManagement.CTL_CODE(USBCtl.FILE_DEVICE_USB, USBCtl.USB_GET_NODE_INFORMATION, 2, 1));
         }
 
         [Fact]
