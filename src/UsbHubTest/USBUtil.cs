@@ -88,7 +88,7 @@ namespace UsbHubTest
         {
             Int32 requiredSize = 0;
             IntPtr device = new System.IntPtr();
-            Boolean moreData = false;
+            Boolean noMoreData = false;
             USBCtl.SP_DEVICE_INTERFACE_DATA diData = new USBCtl.SP_DEVICE_INTERFACE_DATA();
 
             try
@@ -103,13 +103,13 @@ namespace UsbHubTest
 
                 // set the size of the diData structure
                 diData.cbSize = Marshal.SizeOf(diData);
-                // moreData turns true when enumeration ends, that is, when
+                // noMoreData turns true when enumeration ends, that is, when
                 // SetupDiEnumDeviceInterfaces returns false. memberIndex advances on every pass,
                 // so each interface is visited once in index order.
                 Int32 memberIndex = 0;
 
                 // start the enumeration 
-                while (!moreData)
+                while (!noMoreData)
                 {
                     // Get a device interface from a device information set.
                     bool result = USBCtl.SetupDiEnumDeviceInterfaces(
@@ -122,7 +122,7 @@ namespace UsbHubTest
                     // if result is FALSE, there are no more devices
                     if (result == false)
                     {
-                        moreData = true;
+                        noMoreData = true;
                     }
                     else
                     {
