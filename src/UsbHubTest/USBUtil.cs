@@ -98,7 +98,7 @@ namespace UsbHubTest
 
                 // get a handle to all devices that are part of the specified GUID class
                 device = USBCtl.SetupDiGetClassDevs(ref guid, 
-                    IntPtr.Zero, IntPtr.Zero, (UInt32)(USBCtl.DIGCF_DEVICEINTERFACE | USBCtl.DIGCF_PRESENT));
+                    IntPtr.Zero, IntPtr.Zero, USBCtl.DIGCF_DEVICEINTERFACE | USBCtl.DIGCF_PRESENT);
 
 
                 // set the size of the diData structure
